@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Lanreto
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class DDAssetBundle
+    {
+    }
+}

@@ -79,11 +79,12 @@ namespace Lanreto
 
         [DllImport("lanreto", EntryPoint = "DDApp_RegisterPauseAndResumeFunc")]
         private static extern void RegisterPauseAndResumeFunc(Action pauseFunc, Action resumeFunc);
+        // Kept in static fields so native code can call them after registration.
+        private static Action _pauseDele = new Action(pause);
+        private static Action _resumeDele = new Action(resume);
         private static void RegisterPauseAndResumeFunc()
         {
-            // Method-group conversion creates temporary delegates that nothing keeps a reference
-            // to, so native code may hold pointers to delegates that get collected.
-            RegisterPauseAndResumeFunc(pause, resume);
+            RegisterPauseAndResumeFunc(_pauseDele, _resumeDele);
         }
 
         public static void SetPauseFunc(Action pauseFunc)
@@ -218,12 +219,12 @@ namespace Lanreto
                 shareAppDele(type, result);
             }
         }
+        // Kept in a static field, like _payDele, so native code can call it later.
+        private static ShareAppCallbackDelegate _shareAppDele = new ShareAppCallbackDelegate(_ShareAppCallbackDelegate);
         public static void setShareAppCallback(ShareAppCallbackDelegate dele)
         {
             shareAppDele = dele;
-            // The static method is converted to a new delegate that nothing keeps a reference to,
-            // unlike _payDele.
-            _setShareAppCallback(_ShareAppCallbackDelegate);
+            _setShareAppCallback(_shareAppDele);
         }
 
         public static bool isInMainThread()

@@ -27,7 +27,7 @@ namespace Lanreto
             DDAppInfo.channelId = channelId;
 
             // Each sync rebuilds the table from scratch. Lines without exactly one '=' or with an
-            // empty key are skipped, and a duplicate key makes Add throw partway through.
+            // empty key are skipped, and a later line with the same key replaces the earlier one.
             prop.Clear();
             string[] strs1 = props.Split('\n');
             for (int i = 0; i < strs1.Length; i++)
@@ -39,7 +39,7 @@ namespace Lanreto
                 string[] kv = str2.Split('=');
                 if (kv.Length == 2 && kv[0].Length > 0)
                 {
-                    prop.Add(kv[0], kv[1]);
+                    prop[kv[0]] = kv[1];
                 }
             }
         }

@@ -124,7 +124,7 @@ namespace Lanreto
         }
 
         /// <summary>
-        /// Dependencies are always unloaded recursively, whatever withDependencies says; loaded
+        /// Dependencies are unloaded recursively only when withDependencies is true; loaded
         /// objects are kept because Unload(false) is used.
         /// </summary>
         public static void UnloadBundle(string name, Boolean withDependencies = false)
@@ -136,6 +136,10 @@ namespace Lanreto
                 assetBundles.Remove(name);
             }
 
+            if (!withDependencies)
+            {
+                return;
+            }
             string[] deps = GetAllDependencies(name);
             foreach (string depName in deps)
             {
@@ -282,8 +286,8 @@ namespace Lanreto
                 yield break;
 			}
 
-			// Unlike the sync version, the asset name is used as given, without path resolution.
-			UnityEngine.Object t = assetBundles[bundleName].LoadAsset(assetName, type);
+			// Names with a slash may be resolved to the full path stored in the bundle.
+			UnityEngine.Object t = assetBundles[bundleName].LoadAsset(fullAssetName(assetBundles[bundleName], assetName), type);
 			if (t == null)
 			{
 				DDLog.error("DDAssetBundleManager.InstanceAsset " + bundleName + ", " + assetName + " is null.");

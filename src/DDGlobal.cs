@@ -62,6 +62,14 @@ namespace Lanreto
         /// callback, when DDGlobal is first touched.
         /// </summary>
         protected static StringHelper swigStringHelper = new StringHelper();
+
+        /// <summary>
+        /// Without a static constructor the field above may be set only when a static field is
+        /// first read, after Test has already called wrapString.
+        /// </summary>
+        static DDGlobal()
+        {
+        }
         
         public static DDPlatform platform = DDPlatform.Unkonw;
 

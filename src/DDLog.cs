@@ -47,10 +47,15 @@ namespace Lanreto
 			Debug.Log(message);
 		}
 
+		/// <summary>
+		/// Kept in a static field so native code can call it after registration.
+		/// </summary>
+		private static DDLogFunc _ddLog = new DDLogFunc(ddLog);
+
 		private static void RegisterDDLogFunc()
 		{
 			// Native log lines go straight to the Unity console, without the level filter.
-			RegisterDDLogFunc(ddLog);
+			RegisterDDLogFunc(_ddLog);
 		}
 
 		public static void initialize()

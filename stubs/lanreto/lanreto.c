@@ -252,7 +252,11 @@ void DDPurchase_restore(long long userId, int goodsId, const char *goodsName, in
     payCallback(2, goodsId, locationId, "", 0);
 }
 
-void DDPurchase_setSubscriptionListener(void (*listener)(int, long long)) { subscriptionListener = listener; }
+void DDPurchase_setSubscriptionListener(void (*listener)(int, long long))
+{
+    say("lanreto: DDPurchase_setSubscriptionListener");
+    subscriptionListener = listener;
+}
 
 void DDPurchase_addSubscriptionGoods(int goodsId, const char *parms)
 {
@@ -276,7 +280,11 @@ void DDPurchase_checkSubscription(void)
 static void (*fbCallback)(int type, int result, const char *msg);
 static void (*shareCallback)(int type, int result);
 
-void DDSns_fbInitialize(void (*callback)(int, int, const char *)) { fbCallback = callback; }
+void DDSns_fbInitialize(void (*callback)(int, int, const char *))
+{
+    say("lanreto: DDSns_fbInitialize");
+    fbCallback = callback;
+}
 int DDSns_fbIsEnabled(void) { return 0; }
 
 void DDSns_fbShare(const char *title, const char *desc)
@@ -285,7 +293,11 @@ void DDSns_fbShare(const char *title, const char *desc)
     fbCallback(2, 0, "Facebook is not available on this platform");
 }
 
-void DDApp_setShareAppCallback(void (*callback)(int, int)) { shareCallback = callback; }
+void DDApp_setShareAppCallback(void (*callback)(int, int))
+{
+    say("lanreto: DDApp_setShareAppCallback");
+    shareCallback = callback;
+}
 
 void DDApp_shareApp(const char *title, const char *content)
 {

@@ -32,7 +32,7 @@ namespace Lanreto
         /// Held statically so the pointer registered in the static constructor stays alive.
         /// </summary>
         private static StringDelegate stringDelegate = new StringDelegate(CreateString);
-        private static string aaa = "kkkkk";
+        private static string createdString = "kkkkk";
 
         [DllImport("lanreto", EntryPoint = "RegisterStringCallback")]
         public static extern void RegisterStringCallback(StringDelegate stringDelegate);
@@ -41,7 +41,7 @@ namespace Lanreto
         static string CreateString(string cString)
         {
             Debug.Log("StringHelper.CreateString " + cString);
-            return aaa;
+            return createdString;
         }
 
         /// <summary>

@@ -29,14 +29,12 @@ namespace Lanreto
             // Each sync rebuilds the table from scratch. Lines without exactly one '=' or with an
             // empty key are skipped, and a later line with the same key replaces the earlier one.
             prop.Clear();
-            string[] strs1 = props.Split('\n');
-            for (int i = 0; i < strs1.Length; i++)
+            string[] lines = props.Split('\n');
+            for (int i = 0; i < lines.Length; i++)
             {
-                string str1 = strs1[i];
                 // Trim removes the '\r' left by CRLF line endings along with surrounding spaces,
                 // but keys and values themselves are not trimmed.
-                string str2 = str1.Trim();
-                string[] kv = str2.Split('=');
+                string[] kv = lines[i].Trim().Split('=');
                 if (kv.Length == 2 && kv[0].Length > 0)
                 {
                     prop[kv[0]] = kv[1];

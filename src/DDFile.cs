@@ -49,8 +49,7 @@ namespace Lanreto
             // image, and the sprite uses its real width and height with a centred pivot.
             Texture2D texture2D = new Texture2D(100, 100);
             texture2D.LoadImage(array);
-            Sprite sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
-            return sprite;
+            return Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
         }
     }
 }

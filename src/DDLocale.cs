@@ -14,8 +14,7 @@ namespace Lanreto
         public static string getPlainMessage(string key)
         {
             IntPtr p = _getPlainMessage(key);
-            String ret = DDGlobal.GetCppAllocStringAndFree(p);
-            return ret;
+            return DDGlobal.GetCppAllocStringAndFree(p);
         }
     }
 }

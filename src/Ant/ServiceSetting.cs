@@ -15,8 +15,7 @@ namespace Lanreto.Ant
         public static string getSetting(string key, string defaultValue, int cacheTimes = 0)
         {
             IntPtr p = _getSetting(key, defaultValue, cacheTimes);
-            String ret = DDGlobal.GetCppAllocStringAndFree(p);
-            return ret;
+            return DDGlobal.GetCppAllocStringAndFree(p);
         }
 
         /// <summary>
@@ -24,12 +23,10 @@ namespace Lanreto.Ant
         /// overflowing value yields defaultValue.
         /// </summary>
         public static int getSetting(string key, int defaultValue, int cacheTimes = 0){
-            string v;
             int ret;
             try
             {
-                v = getSetting(key, Convert.ToString(defaultValue), cacheTimes);
-                ret = Convert.ToInt32(v);
+                ret = Convert.ToInt32(getSetting(key, Convert.ToString(defaultValue), cacheTimes));
             }catch
             {
                 ret = defaultValue;
